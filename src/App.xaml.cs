@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace norleRex
+{
+    public partial class App : Application
+    {
+    }
+}
