@@ -261,9 +261,8 @@ end catch;
                                 S1 += "Abrechnungsnummer nicht 14-stellig: " + AP.Abrechnungsnummer + Environment.NewLine;
                                 continue;
                             }
-                            // A row with a number but no product selected has Produkt null, and
-                            // this access throws; the outer catch then shows the message.
-                            if (string.IsNullOrWhiteSpace(AP.Produkt.Value))
+                            // A row with a number but no product selected has Produkt null.
+                            if (AP.Produkt == null || string.IsNullOrWhiteSpace(AP.Produkt.Value))
                             {
                                 S1 += "Es wurde keine Bezeichnung für die Versandart angegeben!" + Environment.NewLine;
                                 continue;
@@ -283,14 +282,14 @@ end catch;
                             }
                             else if (Tmp_ekp != Produkt)
                             {
-                                S1 += "EKP \"" + Tmp_ekp + "\" ungleich \"" + Produkt + "\"";
+                                S1 += "EKP \"" + Tmp_ekp + "\" ungleich \"" + Produkt + "\"" + Environment.NewLine;
                             }
                             string Tmp_Verfahren = AP.Abrechnungsnummer.Substring(10, 2);
                             // The procedure digits must equal the chosen product's verfahren, so a
                             // number cannot be paired with the wrong product.
                             if (Tmp_Verfahren != AP.Produkt.verfahren)
                             {
-                                S1 += "Verfahren \"" + Tmp_Verfahren + "\" stimmt nicht mit Verfahren \"" + AP.Produkt.verfahren + "\" bei Produkt \"" + AP.Produkt.name + "\" überein!";
+                                S1 += "Verfahren \"" + Tmp_Verfahren + "\" stimmt nicht mit Verfahren \"" + AP.Produkt.verfahren + "\" bei Produkt \"" + AP.Produkt.name + "\" überein!" + Environment.NewLine;
                                 continue;
                             }
                             // Counter numbers only accepted rows, so ff_id and the parameter
@@ -389,7 +388,7 @@ end catch;
         #endregion Event handlers
 
         #region Fenstertitel
-        public string Copyright { get; set; } = string.Format("{0} {1} Beispielfirma AG", "®", DateTime.Today.Year);
+        public string Copyright { get; set; } = string.Format("{0} {1} Beispielfirma AG", "©", DateTime.Today.Year);
         #endregion Fenstertitel
     }
 }
