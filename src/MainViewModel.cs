@@ -163,9 +163,9 @@ namespace norleRex
                         {
                             Cmd.CommandText = "select vg16 from veglobal with(nolock) where vgkey='G09'";
                             // A vg16 value of 1 means no client number is asked for; any other
-                            // value, including a null result (Convert.ToInt32 gives 0), makes one
+                            // value, including no row or a NULL vg16 (both counted as 0), makes one
                             // required.
-                            MandantNrIsNeeded = !(Convert.ToInt32(Cmd.ExecuteScalar()) == 1);
+                            MandantNrIsNeeded = !(Cmd.ExecuteScalar() is object Vg16 && !Convert.IsDBNull(Vg16) && Convert.ToInt32(Vg16) == 1);
                         }
                         int MandantNrInt = 0;
                         if (MandantNrIsNeeded)
