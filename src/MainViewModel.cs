@@ -204,7 +204,7 @@ namespace norleRex
                 // Nothing has been changed yet; cancelling here leaves the database untouched.
                 if (MessageBox.Show("Achtung!" + Environment.NewLine + "Evtl. vorhandene VELNEBEX Versandarten" + Environment.NewLine + "werden gelöscht!", "ACHTUNG!", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation).Equals(MessageBoxResult.OK))
                 {
-                    string S1 = string.Empty;
+                    string Fehler = string.Empty;
                     string Produkt = string.Empty;
                     int Counter = 0;
                     List<SqlParameter> Parameters = new List<SqlParameter>();
@@ -258,38 +258,38 @@ end catch;
                             // this length.
                             if (AP.Abrechnungsnummer.Length != 14)
                             {
-                                S1 += "Abrechnungsnummer nicht 14-stellig: " + AP.Abrechnungsnummer + Environment.NewLine;
+                                Fehler += "Abrechnungsnummer nicht 14-stellig: " + AP.Abrechnungsnummer + Environment.NewLine;
                                 continue;
                             }
                             // A row with a number but no product selected has Produkt null.
                             if (AP.Produkt == null || string.IsNullOrWhiteSpace(AP.Produkt.Value))
                             {
-                                S1 += "Es wurde keine Bezeichnung für die Versandart angegeben!" + Environment.NewLine;
+                                Fehler += "Es wurde keine Bezeichnung für die Versandart angegeben!" + Environment.NewLine;
                                 continue;
                             }
                             if (AP.Produkt.Value.Length > 25)
                             {
-                                S1 += "Die Bezeichnung für die Versandart ist zu lang (max. 25 Buchstaben)!" + Environment.NewLine + AP.Produkt.Value + Environment.NewLine;
+                                Fehler += "Die Bezeichnung für die Versandart ist zu lang (max. 25 Buchstaben)!" + Environment.NewLine + AP.Produkt.Value + Environment.NewLine;
                                 continue;
                             }
                             string Tmp_ekp = AP.Abrechnungsnummer.Substring(0, 10);
                             // All numbers must share the first number's EKP; a mismatch is
-                            // reported but the row is still counted, and any message in S1 stops
-                            // the whole write.
+                            // reported but the row is still counted, and any message in Fehler
+                            // stops the whole write.
                             if (string.IsNullOrWhiteSpace(Produkt))
                             {
                                 Produkt = Tmp_ekp;
                             }
                             else if (Tmp_ekp != Produkt)
                             {
-                                S1 += "EKP \"" + Tmp_ekp + "\" ungleich \"" + Produkt + "\"" + Environment.NewLine;
+                                Fehler += "EKP \"" + Tmp_ekp + "\" ungleich \"" + Produkt + "\"" + Environment.NewLine;
                             }
                             string Tmp_Verfahren = AP.Abrechnungsnummer.Substring(10, 2);
                             // The procedure digits must equal the chosen product's verfahren, so a
                             // number cannot be paired with the wrong product.
                             if (Tmp_Verfahren != AP.Produkt.verfahren)
                             {
-                                S1 += "Verfahren \"" + Tmp_Verfahren + "\" stimmt nicht mit Verfahren \"" + AP.Produkt.verfahren + "\" bei Produkt \"" + AP.Produkt.name + "\" überein!" + Environment.NewLine;
+                                Fehler += "Verfahren \"" + Tmp_Verfahren + "\" stimmt nicht mit Verfahren \"" + AP.Produkt.verfahren + "\" bei Produkt \"" + AP.Produkt.name + "\" überein!" + Environment.NewLine;
                                 continue;
                             }
                             // Counter numbers only accepted rows, so ff_id and the parameter
@@ -337,7 +337,7 @@ end catch;
                     Sql += "commit \r\nend try\r\nbegin catch\r\nrollback;\r\nthrow;\r\nend catch;";
                     // Any validation message blocks the write entirely, so a partial set of
                     // shipping methods is never stored.
-                    if (string.IsNullOrWhiteSpace(S1))
+                    if (string.IsNullOrWhiteSpace(Fehler))
                     {
                         Mouse.OverrideCursor = Cursors.Wait;
                         try
@@ -370,7 +370,7 @@ end catch;
                     }
                     else
                     {
-                        MessageBox.Show(S1);
+                        MessageBox.Show(Fehler);
                     }
                 }
             }
