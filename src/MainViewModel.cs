@@ -205,7 +205,7 @@ namespace norleRex
                 if (MessageBox.Show("Achtung!" + Environment.NewLine + "Evtl. vorhandene VELNEBEX Versandarten" + Environment.NewLine + "werden gelöscht!", "ACHTUNG!", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation).Equals(MessageBoxResult.OK))
                 {
                     string Fehler = string.Empty;
-                    string Produkt = string.Empty;
+                    string Ekp = string.Empty;
                     int Counter = 0;
                     List<SqlParameter> Parameters = new List<SqlParameter>();
                     string Sql_Alter;
@@ -276,13 +276,13 @@ end catch;
                             // All numbers must share the first number's EKP; a mismatch is
                             // reported but the row is still counted, and any message in Fehler
                             // stops the whole write.
-                            if (string.IsNullOrWhiteSpace(Produkt))
+                            if (string.IsNullOrWhiteSpace(Ekp))
                             {
-                                Produkt = Tmp_ekp;
+                                Ekp = Tmp_ekp;
                             }
-                            else if (Tmp_ekp != Produkt)
+                            else if (Tmp_ekp != Ekp)
                             {
-                                Fehler += "EKP \"" + Tmp_ekp + "\" ungleich \"" + Produkt + "\"" + Environment.NewLine;
+                                Fehler += "EKP \"" + Tmp_ekp + "\" ungleich \"" + Ekp + "\"" + Environment.NewLine;
                             }
                             string Tmp_Verfahren = AP.Abrechnungsnummer.Substring(10, 2);
                             // The procedure digits must equal the chosen product's verfahren, so a
