@@ -388,7 +388,7 @@ end catch;
         #endregion Event handlers
 
         #region Fenstertitel
-        public string Copyright { get; set; } = string.Format("{0} {1} Beispielfirma AG", "©", DateTime.Today.Year);
+        public string Copyright { get; set; } = string.Format("© {0} Beispielfirma AG", DateTime.Today.Year);
         #endregion Fenstertitel
     }
 }
